@@ -147,7 +147,7 @@ namespace Utilities
         /// <param name="IntuitKey"></param>
         private void GetQuickBooksProducts(string IntuitKey)
         {
-            RegistryKey Key = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "").OpenSubKey(IntuitKey);
+            RegistryKey Key = Registry.LocalMachine.OpenSubKey(IntuitKey);
 
             if (Key != null)
             {

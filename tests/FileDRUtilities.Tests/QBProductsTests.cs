@@ -27,6 +27,11 @@ namespace FileDRUtilities.Tests
             Record("28.0\\pro", "QuickBooks Pro 2018", proExe, 5);
             Record("27.0\\superpro", "QuickBooks Premier 2017", superProExe, 0);
             Record("26.0\\pro", "QuickBooks Pro 2016", Path.Combine(root, "missing", "QBW32.exe"), 0);
+            // Simple Start: its exe is QBW32SimpleStart.exe in the folder of Path, split on Windows' \
+            File.WriteAllText(Path.Combine(root, "ss\\QBW32SimpleStart.exe"), "");
+            Record("25.0\\simplestart", "QuickBooks Simple Start 2015", Path.Combine(root, "ss\\QBW32.exe"), 0);
+            // an entry with no Path fails on its own and is logged
+            Record("24.0\\simplestart", "QuickBooks Simple Start 2014", null, 0);
         }
 
         private static void Record(string key, string product, string exePath, int releaseNumber)
@@ -34,9 +39,28 @@ namespace FileDRUtilities.Tests
             using (RegistryKey record = Registry.LocalMachine.CreateSubKey("Software\\Intuit\\QuickBooks\\" + key))
             {
                 record.SetValue("Product", product);
-                record.SetValue("Path", exePath);
+                if (exePath != null)
+                {
+                    record.SetValue("Path", exePath);
+                }
                 record.SetValue("ReleaseNumber", releaseNumber);
             }
+        }
+
+        [Fact]
+        public void AllRecordedProductsWithAnExeAreListed()
+        {
+            QBProducts products = new QBProducts();
+
+            Assert.Equal(3, products.NumberOfQBVersions);
+            var byVersion = products.AllInstalledQBProducts.ToDictionary(product => product.Version);
+            Assert.Equal(new[] { "25.0", "27.0", "28.0" }, byVersion.Keys.OrderBy(version => version));
+            Assert.Equal("QuickBooks Pro 2018", byVersion["28.0"].Name);
+            Assert.Equal(proExe, byVersion["28.0"].Path);
+            Assert.Equal("pro", byVersion["28.0"].SKU);
+            Assert.Equal("superpro", byVersion["27.0"].SKU);
+            Assert.Equal(superProExe, byVersion["27.0"].Path);
+            Assert.Equal(Path.Combine(root, "ss\\QBW32SimpleStart.exe"), byVersion["25.0"].Path);
         }
 
         [Fact]
